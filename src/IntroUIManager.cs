@@ -271,7 +271,7 @@ public class IntroUIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Same as OpenCanvas2, but for the instructions panel. Both panels animate BackBtn.
+    /// Same as OpenCanvas2, but for the instructions panel and its own back button, BackBtn2.
     /// </summary>
     public void OpenCanvas3() // 게임설명 호출
     {
@@ -282,11 +282,11 @@ public class IntroUIManager : MonoBehaviour
 
         _Canvas3.SetActive(true);
 
-        LeanTween.scale(BackBtn , new Vector3(1.2f , 1.2f , 1) , 0.3f);
-        LeanTween.scale(BackBtn , new Vector3(0.8f , 0.8f , 1) , 0.2f).setDelay(0.3f);
-        LeanTween.scale(BackBtn , new Vector3(1.1f , 1.1f , 1) , 0.15f).setDelay(0.5f);
-        LeanTween.scale(BackBtn , new Vector3(0.9f , 0.9f , 1) , 0.15f).setDelay(0.65f);
-        LeanTween.scale(BackBtn , new Vector3(1 , 1 , 1) , 0.1f).setDelay(0.8f);
+        LeanTween.scale(BackBtn2 , new Vector3(1.2f , 1.2f , 1) , 0.3f);
+        LeanTween.scale(BackBtn2 , new Vector3(0.8f , 0.8f , 1) , 0.2f).setDelay(0.3f);
+        LeanTween.scale(BackBtn2 , new Vector3(1.1f , 1.1f , 1) , 0.15f).setDelay(0.5f);
+        LeanTween.scale(BackBtn2 , new Vector3(0.9f , 0.9f , 1) , 0.15f).setDelay(0.65f);
+        LeanTween.scale(BackBtn2 , new Vector3(1 , 1 , 1) , 0.1f).setDelay(0.8f);
 
 
         for (int i = 0; i < LastHomeLight.Length; i++)
