@@ -350,9 +350,9 @@ public class IntroUIManager : MonoBehaviour
 
         for (int i = 0; i < buttons.Length; i++)
         {
-            // The buttons were set to zero when the panel opened, so this bounce is relative to
-            // zero. The steps at -0.2 and -0.1 give negative scales for a moment.
-            Vector3 local = buttons[i].transform.localScale;
+            // The buttons were set to zero when the panel opened, so the bounce goes around their
+            // full size and grows them from nothing.
+            Vector3 local = Vector3.one;
             LeanTween.scale(buttons[i] , local + (Vector3.one * 0.2f) , 0.3f);
             LeanTween.scale(buttons[i] , local - (Vector3.one * 0.2f) , 0.2f).setDelay(0.3f);
             LeanTween.scale(buttons[i] , local + (Vector3.one * 0.1f) , 0.15f).setDelay(0.5f);
@@ -395,7 +395,7 @@ public class IntroUIManager : MonoBehaviour
 
         for (int i = 0; i < buttons.Length; i++)
         {
-            Vector3 local = buttons[i].transform.localScale;
+            Vector3 local = Vector3.one;
             LeanTween.scale(buttons[i] , local + (Vector3.one * 0.2f) , 0.3f);
             LeanTween.scale(buttons[i] , local - (Vector3.one * 0.2f) , 0.2f).setDelay(0.3f);
             LeanTween.scale(buttons[i] , local + (Vector3.one * 0.1f) , 0.15f).setDelay(0.5f);
