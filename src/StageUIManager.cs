@@ -27,11 +27,11 @@ public class StageUIManager : MonoBehaviour
     {
         InitStageState();
 
-        // Uses a fixed "Episode Story 1" key whatever _episode is, so the story shows once in all.
-        if (PlayerPrefs.GetInt("Episode Story 1", 0).Equals(0))
+        // Each episode has its own key, so each episode's story shows on its first visit.
+        if (PlayerPrefs.GetInt("Episode Story " + _episode, 0).Equals(0))
         {
             _episodeStory.SetActive(true);
-            PlayerPrefs.SetInt("Episode Story 1" , 1);
+            PlayerPrefs.SetInt("Episode Story " + _episode , 1);
         }
         
 
