@@ -30,7 +30,6 @@ namespace UnityEngine
         public static void Frame(float seconds)
         {
             frame++;
-            Time.deltaTime = seconds;
             Time.time += seconds;
 
             MonoBehaviour[] behaviours = Object.FindObjectsOfType<MonoBehaviour>(true);
@@ -112,7 +111,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get; internal set; }
     }
 
     public static class Input
