@@ -308,7 +308,7 @@ public class IntroUIManager : MonoBehaviour
 
     public void OnBackBtnClick2() // 게임설명 나감
     {
-        Invoke("Delay_Load_CreditBack2" , 0.1f);
+        Invoke("Delay_Load_InstructionBack" , 0.1f);
     }
 
     void Button_After()
@@ -382,7 +382,7 @@ public class IntroUIManager : MonoBehaviour
 
     }
 
-    void Delay_Load_CreditBack2()
+    void Delay_Load_InstructionBack()
     {
         _Canvas3.SetActive(false);        
         LastHome.SetActive(true);
