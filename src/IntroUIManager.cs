@@ -34,7 +34,7 @@ public class IntroUIManager : MonoBehaviour
     public GameObject home7;
 
     bool StartScene = false;
-    bool StartScene2 = false;
+    bool FadingBGM = false;
     bool Nocall = false;
 
     public GameObject[] buttons;
@@ -115,13 +115,13 @@ public class IntroUIManager : MonoBehaviour
             
 
             StartScene = true;
-            StartScene2 = true;
+            FadingBGM = true;
             Nocall = true;
         }
 
-        // Fades the music by 0.005 per frame until OpenCanvas1 clears StartScene2, so the fade
+        // Fades the music by 0.005 per frame until OpenCanvas1 clears FadingBGM, so the fade
         // speed depends on frame rate. At 60 fps a volume of 1 reaches 0 in about 3.3 seconds.
-        if (StartScene2)
+        if (FadingBGM)
         {
             BGM.volume -= 0.005f;
         }
@@ -133,7 +133,7 @@ public class IntroUIManager : MonoBehaviour
     /// </summary>
     public void OpenCanvas1() // 화면 클릭 후 1번 캔버스 호출
     {
-        StartScene2 = false;
+        FadingBGM = false;
         _Canvas1.SetActive(true);
 
         BGM.clip = BGMClip;
