@@ -53,9 +53,9 @@ public class StageUIManager : MonoBehaviour
     }
 
     // 버튼에는 자기 스테이지 번호가 할당 돼 있어있어.
-    public void OnStageBtnClick(int stageName)
+    public void OnStageBtnClick(int stageNumber)
     {
-        StartCoroutine(Loading(stageName));
+        StartCoroutine(Loading(stageNumber));
     }
 
     //각 스테이지 별로 초기화
@@ -113,14 +113,14 @@ public class StageUIManager : MonoBehaviour
         }
     }
 
-    IEnumerator Loading(int stageName)
+    IEnumerator Loading(int stageNumber)
     {
         _loadingWindow.SetActive(true);
-        // stageName is 1-based. Its Stage Number child must exist.
-        _loadingWindow.transform.FindChild("Stage Number").GetChild(stageName - 1).gameObject.SetActive(true);
+        // stageNumber is 1-based. Its Stage Number child must exist.
+        _loadingWindow.transform.FindChild("Stage Number").GetChild(stageNumber - 1).gameObject.SetActive(true);
 
         sb = new StringBuilder();
-        sb.AppendFormat("Ep{0}_stage{1}" , _episode , stageName);
+        sb.AppendFormat("Ep{0}_stage{1}" , _episode , stageNumber);
         float currentTime = Time.time;
         AsyncOperation scene = SceneManager.LoadSceneAsync(sb + "" , LoadSceneMode.Single);
         // The load stays held until the wait ends, so the loading window shows for at least 2
