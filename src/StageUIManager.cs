@@ -121,7 +121,6 @@ public class StageUIManager : MonoBehaviour
 
         sb = new StringBuilder();
         sb.AppendFormat("Ep{0}_stage{1}" , _episode , stageNumber);
-        float currentTime = Time.time;
         AsyncOperation scene = SceneManager.LoadSceneAsync(sb + "" , LoadSceneMode.Single);
         // The load stays held until the wait ends, so the loading window shows for at least 2
         // seconds.
