@@ -61,7 +61,7 @@ public class StageUIManager : MonoBehaviour
     //각 스테이지 별로 초기화
     void InitStageState()
     {
-        int check = 0;
+        int cleared = 0;
 
         // The save string is "Rank_Bulbs". For example "A_3" shows rank A and the first three
         // bulbs. "F_0" means never cleared.
@@ -99,17 +99,17 @@ public class StageUIManager : MonoBehaviour
                     _stages[i].FindChild("Bulbs").GetChild(j).gameObject.SetActive(true);
                 }
 
-                check++;
+                cleared++;
             }
         }
 
-        // check counts cleared stages, not the last cleared index. It assumes stages are cleared
+        // cleared is a count, not the last cleared index. It assumes stages are cleared
         // in order, so the first stage not cleared is unlocked. If all are cleared, nothing is
         // unlocked.
-        if (check != _amountOfStage)
+        if (cleared != _amountOfStage)
         {
-            _stages[check].FindChild("Open").gameObject.SetActive(true);
-            _stages[check].FindChild("Lock").gameObject.SetActive(false);
+            _stages[cleared].FindChild("Open").gameObject.SetActive(true);
+            _stages[cleared].FindChild("Lock").gameObject.SetActive(false);
         }
     }
 
