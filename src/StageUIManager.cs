@@ -74,27 +74,27 @@ public class StageUIManager : MonoBehaviour
             
             if (!str.Equals("F_0"))
             {
-                string[] key = str.Split('_');
+                string[] parts = str.Split('_');
                 _stages[i].FindChild("Clear").gameObject.SetActive(true);
                 _stages[i].FindChild("Lock").gameObject.SetActive(false);
 
-                if (key[0].Equals("A"))
+                if (parts[0].Equals("A"))
                 {
                     _stages[i].FindChild("Rank").FindChild("Rank A").gameObject.SetActive(true);
                 }
 
-                else if (key[0].Equals("B"))
+                else if (parts[0].Equals("B"))
                 {
                     _stages[i].FindChild("Rank").FindChild("Rank B").gameObject.SetActive(true);
                 }
 
-                else if (key[0].Equals("C"))
+                else if (parts[0].Equals("C"))
                 {
                     _stages[i].FindChild("Rank").FindChild("Rank C").gameObject.SetActive(true);
                 }
 
                 // A bulb count above the number of Bulbs children throws.
-                for (int j = 0; j < int.Parse(key[1]); j++)
+                for (int j = 0; j < int.Parse(parts[1]); j++)
                 {
                     _stages[i].FindChild("Bulbs").GetChild(j).gameObject.SetActive(true);
                 }
