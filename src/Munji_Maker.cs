@@ -34,8 +34,8 @@ public class Munji_Maker : MonoBehaviour
 
             // The target is worked out from the start position: left goes -8 x and right +8 x,
             // both -4 y, over 1 second. z is forced to 0.
-            LeanTween.move(Munji_Left.GetChild(i).gameObject , new Vector3(Munji_Left.transform.GetChild(i).position.x - 8 , Munji_Left.transform.GetChild(i).position.y - 4 , 0) , 1);
-            LeanTween.move(Munji_Right.GetChild(i).gameObject , new Vector3(Munji_Right.transform.GetChild(i).position.x + 8 , Munji_Right.transform.GetChild(i).position.y - 4 , 0) , 1);
+            LeanTween.move(Munji_Left.GetChild(i).gameObject , new Vector3(Munji_Left.GetChild(i).position.x - 8 , Munji_Left.GetChild(i).position.y - 4 , 0) , 1);
+            LeanTween.move(Munji_Right.GetChild(i).gameObject , new Vector3(Munji_Right.GetChild(i).position.x + 8 , Munji_Right.GetChild(i).position.y - 4 , 0) , 1);
 
             // Fades out during the last half of the one-second move.
             LeanTween.alpha(Munji_Left.GetChild(i).gameObject , 0 , 0.5f).setDelay(0.5f);
